@@ -261,6 +261,7 @@ public class VideoManager : MonoBehaviour
     public void PlayDemo()
     {
         vid.path = "bball_48.mp4";
+        vid.still = false;
         vid.stereo = true;
         vid.loaded = true;
         vid.filename = "bball_48.mp4";

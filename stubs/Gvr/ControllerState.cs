@@ -1,0 +1,7 @@
+// Stand-in for the Google VR SDK's controller state: IControllerProvider names it and nothing reads a member.
+namespace Gvr.Internal
+{
+	class ControllerState
+	{
+	}
+}
