@@ -52,8 +52,8 @@ public class APISystemManager : MonoBehaviour {
 			if (www.error == null)
 			{
 				
-				ProcessJSON(www.text);
-				ChannelsLoaded = true;
+				if (ProcessJSON(www.text))
+					ChannelsLoaded = true;
 				
 			}
 			else{
@@ -70,7 +70,7 @@ public class APISystemManager : MonoBehaviour {
 
 	}
 	
-	private void ProcessJSON(string js)
+	private bool ProcessJSON(string js)
 	{
 
 		Debug.Log(js);
@@ -82,7 +82,7 @@ public class APISystemManager : MonoBehaviour {
 	
 			Debug.Log("Error");
 			
-			return;
+			return false;
 		}
 		
 		
@@ -104,6 +104,7 @@ public class APISystemManager : MonoBehaviour {
 		}
 		
 		Loader.Instance.EnableLoader(false);
+		return true;
 	}
 
 	public int SearchChannel (string s) {
@@ -179,6 +180,7 @@ public class APISystemManager : MonoBehaviour {
 		if (ch != null) {
 
 			int chanId = ch.id_channel;
+			StopAllCoroutines();
 			CurrentVideoResults.Clear();
 			StartCoroutine(LoadVideos(ch.id_channel, chanId));
 			return true;
@@ -210,10 +212,9 @@ public class APISystemManager : MonoBehaviour {
 			
 			
 			yield return www;
-			if (www.error == null)
+			if (www.error == null && ProcessJSONVideo(www.text))
 			{
 
-				ProcessJSONVideo(www.text);
 
 				for (int i = 0; i < CurrentVideoResults.Count; i++)
 				{
@@ -274,10 +275,14 @@ public class APISystemManager : MonoBehaviour {
 		
 	}
 
-	private void ProcessJSONVideo(string js)
+	private bool ProcessJSONVideo(string js)
 	{
 
 		JSONNode N = JSON.Parse(js);
+		if (N == null)
+		{
+			return false;
+		}
 		
 		for (int i = 0; i < N.Count; i++)
 		{
@@ -304,7 +309,7 @@ public class APISystemManager : MonoBehaviour {
 			
 		}
 		
-		
+		return true;
 	}
 
 

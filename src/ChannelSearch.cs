@@ -41,9 +41,8 @@ public class ChannelSearch : MonoBehaviour {
 			WWW www = new WWW(URLManager.VideoDownloadURL, form);
 
 			yield return www;
-			if (www.error == null)
+			if (www.error == null && ProcessJSONVideo(www.text))
 			{
-				ProcessJSONVideo(www.text);
 				yield break;
 			}
 
@@ -58,15 +57,19 @@ public class ChannelSearch : MonoBehaviour {
 		}
 	}
 
-	private void ProcessJSONVideo(string js)
+	private bool ProcessJSONVideo(string js)
 	{
+		JSONNode N = JSON.Parse(js);
+		if (N == null)
+		{
+			return false;
+		}
+
 		for (int i = 0; i < Elements.Count; i++) {
 			Destroy(Elements[i]);
 		}
 		Elements.Clear();
 		Videos.Clear();
-
-		JSONNode N = JSON.Parse(js);
 
 		for (int i = 0; i < N.Count; i++)
 		{
@@ -91,6 +94,7 @@ public class ChannelSearch : MonoBehaviour {
 			element.SetSize(N[i]["size"].AsInt);
 			StartCoroutine(GetThumb(n.url_thumb, element));
 		}
+		return true;
 	}
 
 	private IEnumerator GetThumb(string url, VideoThumbnailElement element)

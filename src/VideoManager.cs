@@ -297,7 +297,7 @@ public class VideoManager : MonoBehaviour
 
     #region coroutines
     /// <summary>
-    /// Each attempt that returns an error counts as one try; after the third, the menu closes and a
+    /// Each attempt that returns an error or no bytes counts as one try; after the third, the menu closes and a
     /// message is shown.
     /// </summary>
     IEnumerator DownloadAndPlayVid()
@@ -311,7 +311,7 @@ public class VideoManager : MonoBehaviour
             string url = vid.path;
             www = new WWW(url);
             yield return www;
-            if (www.error == null)
+            if (www.error == null && www.bytes.Length > 0)
             {
                 byte[] filedata = www.bytes;
                 if (filedata.Length > 0)

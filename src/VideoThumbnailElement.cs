@@ -51,7 +51,7 @@ public class VideoThumbnailElement : MonoBehaviour
         {
             // 1048576 bytes = 1 MB; 1572864 bytes gives "1.5 MB".
             float mb = _bytes / 1048576.0f;
-            size.text = mb.ToString("###.## \'MB\'");
+            size.text = mb.ToString("##0.## \'MB\'");
         }
         else
         {

@@ -12,6 +12,8 @@ public class AdminTests : SceneTest
 		Start(Scenes.Admin);
 	}
 
+	const string NoVideos = "ERROR: Unable to fetch videos list. Please make sure you are connected to a WiFi Network and try again";
+
 	static string Message => Shown<Text>("Message")?.text;
 
 	static string Options(string dropdown) => string.Join(", ", Shown<Dropdown>(dropdown).options.Select(o => o.text));
@@ -24,6 +26,20 @@ public class AdminTests : SceneTest
 		Assert.Equal("ChannelLoaded: Nature", Loader.Instance.LogText.text);
 		Act("Edit");
 		Assert.Equal("- Select Channel -, Sports, Travel, Nature", Options("ChannelOrigin"));
+	}
+
+	[Fact]
+	public void AChannelListThatIsNotJsonIsFetchedAgain()
+	{
+		URLManager.ChannelLoadURL = ServerFile("channels", "<html>Error</html>");
+		Scenes.Admin();
+		Host.Load();
+		Host.Run(1.5f);
+		Assert.NotNull(Host.Find("LoaderPanel"));
+		ServerFile("channels", "[{\"id_channel\": 1, \"name\": \"Sports\", \"keywords\": \"sports\"}]");
+		Host.Run(3);
+		Assert.Null(Host.Find("LoaderPanel"));
+		Assert.Equal("ChannelLoaded: Sports", Loader.Instance.LogText.text);
 	}
 
 	[Fact]
@@ -46,6 +62,14 @@ public class AdminTests : SceneTest
 		Open();
 		Act("Edit", "ChannelOrigin 2");
 		Assert.Equal("- Select Video -, Beach Sunset, City Walk, Harbour Still", Options("VideoToEdit"));
+		// Picked again before the first list came: only the last pick's videos.
+		Scenes.Act("ChannelOrigin 1");
+		Act("ChannelOrigin 3");
+		Assert.Equal("- Select Video -, Forest Trail, Waterfall, Summit Still", Options("VideoToEdit"));
+		URLManager.VideoDownloadURL = ServerFile("videos", "<html>Error</html>");
+		Act("ChannelOrigin 1");
+		Assert.Equal(NoVideos, Message);
+		Assert.Equal("- Select Video -", Options("VideoToEdit"));
 	}
 
 	[Fact]

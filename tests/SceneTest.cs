@@ -13,6 +13,7 @@ public abstract class SceneTest : IDisposable
 {
 	static readonly string ServerDll = typeof(SceneTest).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ServerDll").Value;
 	protected readonly string DataFolder = Directory.CreateTempSubdirectory().FullName;
+	readonly string channelLoadURL = URLManager.ChannelLoadURL, videoDownloadURL = URLManager.VideoDownloadURL;
 	Process server;
 
 	protected SceneTest()
@@ -62,6 +63,14 @@ public abstract class SceneTest : IDisposable
 		return client.PostAsync("http://api.videochannels.example/" + php, form).Result.Content.ReadAsStringAsync().Result;
 	}
 
+	// Writes a body into a sub-folder of the data folder (the viewer empties only its top) and gives its URL.
+	protected string ServerFile(string name, string body)
+	{
+		string path = Path.Combine(Directory.CreateDirectory(Path.Combine(DataFolder, "server")).FullName, name);
+		File.WriteAllText(path, body);
+		return "file://" + path;
+	}
+
 	protected static void Start(Action buildScene)
 	{
 		buildScene();
@@ -85,6 +94,8 @@ public abstract class SceneTest : IDisposable
 
 	public void Dispose()
 	{
+		URLManager.ChannelLoadURL = channelLoadURL;
+		URLManager.VideoDownloadURL = videoDownloadURL;
 		server?.Kill();
 		server?.WaitForExit();
 		Directory.Delete(DataFolder, true);

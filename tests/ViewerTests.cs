@@ -47,6 +47,10 @@ public class ViewerTests : SceneTest
 		Act("Search nothing");
 		Assert.Equal("ERROR: No channel found for \"nothing\". Try a different keyword.", Message);
 		Assert.Equal(3, Titles.Length);
+		URLManager.VideoDownloadURL = ServerFile("videos", "<html>Error</html>");
+		Act("Search travel");
+		Assert.Equal("ERROR: Unable to fetch videos list. Please make sure you are connected to a WiFi Network and try again", Message);
+		Assert.Equal("Basketball Court", Titles[0]);
 	}
 
 	[Fact]
