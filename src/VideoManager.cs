@@ -311,7 +311,7 @@ public class VideoManager : MonoBehaviour
             string url = vid.path;
             www = new WWW(url);
             yield return www;
-            if (www.error == null && www.bytes.Length > 0)
+            if (www.error == null && www.bytesDownloaded > 0)
             {
                 byte[] filedata = www.bytes;
                 if (filedata.Length > 0)

@@ -12,8 +12,6 @@ public class AdminTests : SceneTest
 		Start(Scenes.Admin);
 	}
 
-	const string NoVideos = "ERROR: Unable to fetch videos list. Please make sure you are connected to a WiFi Network and try again";
-
 	static string Message => Shown<Text>("Message")?.text;
 
 	static string Options(string dropdown) => string.Join(", ", Shown<Dropdown>(dropdown).options.Select(o => o.text));

@@ -12,6 +12,7 @@ using Xunit;
 public abstract class SceneTest : IDisposable
 {
 	static readonly string ServerDll = typeof(SceneTest).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "ServerDll").Value;
+	protected const string NoVideos = "ERROR: Unable to fetch videos list. Please make sure you are connected to a WiFi Network and try again";
 	protected readonly string DataFolder = Directory.CreateTempSubdirectory().FullName;
 	readonly string channelLoadURL = URLManager.ChannelLoadURL, videoDownloadURL = URLManager.VideoDownloadURL;
 	Process server;

@@ -49,7 +49,7 @@ public class ViewerTests : SceneTest
 		Assert.Equal(3, Titles.Length);
 		URLManager.VideoDownloadURL = ServerFile("videos", "<html>Error</html>");
 		Act("Search travel");
-		Assert.Equal("ERROR: Unable to fetch videos list. Please make sure you are connected to a WiFi Network and try again", Message);
+		Assert.Equal(NoVideos, Message);
 		Assert.Equal("Basketball Court", Titles[0]);
 	}
 

@@ -23,6 +23,7 @@ namespace UnityEngine
 		}
 
 		public bool isDone => task.IsCompleted;
+		public int bytesDownloaded => bytes.Length;
 		public string text => Encoding.UTF8.GetString(bytes);
 		public Texture2D texture => new Texture2D { data = bytes };
 
