@@ -93,8 +93,8 @@ public class APISystemManager : MonoBehaviour {
 			APIChannelElement n = new APIChannelElement();
 			
 			n.id_channel = N[i]["id_channel"].AsInt;
-			n.name = (string)N[i]["name"];
-			n.keywords = (string)N[i]["keywords"];
+			n.name = N[i]["name"];
+			n.keywords = N[i]["keywords"];
 			Channels.Add(n);
 		}
 		
@@ -179,10 +179,9 @@ public class APISystemManager : MonoBehaviour {
 
 		if (ch != null) {
 
-			int chanId = ch.id_channel;
 			StopAllCoroutines();
 			CurrentVideoResults.Clear();
-			StartCoroutine(LoadVideos(ch.id_channel, chanId));
+			StartCoroutine(LoadVideos(ch.id_channel, ch.id_channel));
 			return true;
 		}
 
@@ -290,12 +289,12 @@ public class APISystemManager : MonoBehaviour {
 			APIVideoElement n = new APIVideoElement();
 			
 			n.id_video = N[i]["id_video"].AsInt;
-			n.title = (string)N[i]["title"];
-			n.description = (string)N[i]["description"];
+			n.title = N[i]["title"];
+			n.description = N[i]["description"];
 			n.url_video = ((string)N[i]["url_video"]).Replace(@"/\", "/");
 			n.url_thumb = ((string)N[i]["url_thumb"]).Replace(@"/\", "/");
 			n.stereo = N[i]["stereo"].AsInt;
-			n.duration = (string)N[i]["duration"];
+			n.duration = N[i]["duration"];
 			n.id_channel = N[i]["id_channel"].AsInt;
 			
 			

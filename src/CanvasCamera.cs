@@ -9,11 +9,9 @@ public class CanvasCamera : MonoBehaviour {
 
 		canv = GetComponent<RectTransform>();
 
-		float ratio = (float)Screen.width/(float)Screen.height;
+		float ratio = (float)Screen.width/Screen.height;
 
-		Vector2 s =  new Vector2(1000, ratio*1000);
-
-		canv.sizeDelta = s;
+		canv.sizeDelta = new Vector2(1000, ratio*1000);
 
 		canv.localRotation = Quaternion.Euler(new Vector3(0,0, 90));
 

@@ -81,8 +81,8 @@ public class ChannelLookUp : MonoBehaviour {
 			ChannelElement n = new ChannelElement();
 			
 			n.id_channel = N[i]["id_channel"].AsInt;
-			n.name = (string)N[i]["name"];
-			n.keywords = (string)N[i]["keywords"];
+			n.name = N[i]["name"];
+			n.keywords = N[i]["keywords"];
 			Channels.Add(n);
 		}
 		

@@ -75,12 +75,12 @@ public class ChannelSearch : MonoBehaviour {
 		{
 			APISystemManager.APIVideoElement n = new APISystemManager.APIVideoElement();
 
-			n.title = (string)N[i]["title"];
-			n.description = (string)N[i]["description"];
-			n.url_video = (string)N[i]["url_video"];
-			n.url_thumb = (string)N[i]["url_thumb"];
+			n.title = N[i]["title"];
+			n.description = N[i]["description"];
+			n.url_video = N[i]["url_video"];
+			n.url_thumb = N[i]["url_thumb"];
 			n.stereo = N[i]["stereo"].AsInt;
-			n.duration = (string)N[i]["duration"];
+			n.duration = N[i]["duration"];
 			Videos.Add(n);
 
 			GameObject go = Instantiate(ChannelLookUp.Instance.Element, ChannelLookUp.Instance.Parent);
