@@ -191,9 +191,9 @@ public class APIEditVideoManager : MonoBehaviour {
 		Loader.Instance.SetLog("Editing Video. video_id: " + id_video);
 		Debug.Log(id_video);
 		yield return new WaitForSeconds(0.1f);
-		bool channelSaved = false;
+		bool videoEdited = false;
 		int c = 0;
-		while (!channelSaved) {
+		while (!videoEdited) {
 			c++;
 			Loader.Instance.SetLog("Attempting connection " + c + "...");
 			string url=APISystemManager.URLEditVideo;
@@ -225,7 +225,7 @@ public class APIEditVideoManager : MonoBehaviour {
 				}
 				else{
 					MessageManager.ShowMessage("Video Edited Successfuly");
-					channelSaved = true;
+					videoEdited = true;
 					APISystemManager.Instance.RefreshChannels();
 				}
 			}
@@ -247,7 +247,7 @@ public class APIEditVideoManager : MonoBehaviour {
 		
 		Loader.Instance.EnableLoader(false);
 		
-		if (!channelSaved)
+		if (!videoEdited)
 			MessageManager.ShowMessage("ERROR: Video could not be Edited. Check connection and try again.");
 		else
 			gameObject.SetActive(false);
@@ -264,9 +264,9 @@ public class APIEditVideoManager : MonoBehaviour {
 		Loader.Instance.SetLog("Deleting Video. video_id: " + id_video);
 		Debug.Log(id_video);
 		yield return new WaitForSeconds(0.1f);
-		bool channelSaved = false;
+		bool videoDeleted = false;
 		int c = 0;
-		while (!channelSaved) {
+		while (!videoDeleted) {
 			c++;
 			Loader.Instance.SetLog("Attempting connection " + c + "...");
 			string url=APISystemManager.URLDeleteVideo;
@@ -287,7 +287,7 @@ public class APIEditVideoManager : MonoBehaviour {
 				}
 				else{
 					MessageManager.ShowMessage("Video Deleted Successfuly");
-					channelSaved = true;
+					videoDeleted = true;
 					APISystemManager.Instance.RefreshChannels();
 				}
 			}
@@ -309,7 +309,7 @@ public class APIEditVideoManager : MonoBehaviour {
 		
 		Loader.Instance.EnableLoader(false);
 		
-		if (!channelSaved)
+		if (!videoDeleted)
 			MessageManager.ShowMessage("ERROR: Video could not be Deleted. Check connection and try again.");
 		else
 			gameObject.SetActive(false);

@@ -116,9 +116,9 @@ public class APIMigrateVideoManager : MonoBehaviour {
 		Loader.Instance.SetLog("Migrating Video. video_id: " + id_video + " channel to: " + id_channel_destiny);
 		Debug.Log(id_video + "  " + id_channel_destiny);
 		yield return new WaitForSeconds(0.1f);
-		bool channelSaved = false;
+		bool videoMigrated = false;
 		int c = 0;
-		while (!channelSaved) {
+		while (!videoMigrated) {
 			c++;
 			Loader.Instance.SetLog("Attempting connection " + c + "...");
 			string url=APISystemManager.URLMigrateVideo;
@@ -139,7 +139,7 @@ public class APIMigrateVideoManager : MonoBehaviour {
 				}
 				else{
 					MessageManager.ShowMessage("Video Migrated Successfuly");
-					channelSaved = true;
+					videoMigrated = true;
 					APISystemManager.Instance.RefreshChannels();
 				}
 			}
@@ -161,7 +161,7 @@ public class APIMigrateVideoManager : MonoBehaviour {
 		
 		Loader.Instance.EnableLoader(false);
 		
-		if (!channelSaved)
+		if (!videoMigrated)
 			MessageManager.ShowMessage("ERROR: Video could not be migrated. Check connection and try again.");
 		else
 			gameObject.SetActive(false);

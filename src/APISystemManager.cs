@@ -218,7 +218,7 @@ public class APISystemManager : MonoBehaviour {
 				for (int i = 0; i < CurrentVideoResults.Count; i++)
 				{
 					
-					StartCoroutine(GetVideoThumbAndSize(i));
+					StartCoroutine(GetVideoThumb(i));
 					
 					yield return new WaitForEndOfFrame();
 				}
@@ -254,7 +254,7 @@ public class APISystemManager : MonoBehaviour {
 		
 	}
 
-	private IEnumerator GetVideoThumbAndSize(int i)
+	private IEnumerator GetVideoThumb(int i)
 	{
 		
 		
