@@ -314,12 +314,9 @@ public class VideoManager : MonoBehaviour
             if (www.error == null && www.bytesDownloaded > 0)
             {
                 byte[] filedata = www.bytes;
-                if (filedata.Length > 0)
-                {
-                    File.WriteAllBytes(Application.persistentDataPath + "/" + vid.filename, filedata);
-                    vid.path = "file:///" + Application.persistentDataPath + "/" + vid.filename;
-                    vid.loaded = true;
-                }
+                File.WriteAllBytes(Application.persistentDataPath + "/" + vid.filename, filedata);
+                vid.path = "file:///" + Application.persistentDataPath + "/" + vid.filename;
+                vid.loaded = true;
             }
             else
             {
